@@ -1,0 +1,10 @@
+namespace Assets.scripts.Kernel.Common
+{
+    public interface ICrossAction
+    {
+        /// <summary>
+        /// Takes and returns nothing; implementers hold any state they need.
+        /// </summary>
+        void Act();
+    }
+}

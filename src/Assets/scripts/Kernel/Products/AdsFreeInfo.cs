@@ -1,0 +1,9 @@
+namespace Assets.scripts.Kernel.Products
+{
+    public class AdsFreeInfo : ProductInfo
+    {
+        public AdsFreeInfo()
+        {
+        }
+    }
+}

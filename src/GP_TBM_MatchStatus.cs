@@ -1,0 +1,11 @@
+public enum GP_TBM_MatchStatus
+{
+    /// <summary>
+    /// MATCH_STATUS_AUTO_MATCHING is 0 and the default; MATCH_STATUS_CANCELED is 4.
+    /// </summary>
+    MATCH_STATUS_AUTO_MATCHING,
+    MATCH_STATUS_ACTIVE,
+    MATCH_STATUS_COMPLETE,
+    MATCH_STATUS_EXPIRED,
+    MATCH_STATUS_CANCELED
+}
