@@ -1,14 +1,14 @@
 using Assets.scripts;
 using Assets.scripts.Kernel.Advertising;
 using Assets.scripts.Kernel.Common;
-using Assets.scripts.Kernel.Daily;
-using Assets.scripts.Kernel.Events;
 using Assets.scripts.Kernel.Networks;
 using Assets.scripts.Kernel.Payment;
 using Assets.scripts.Kernel.Products;
 using Assets.scripts.Kernel.Puzzles;
 using Assets.scripts.Kernel.Stats;
 using Assets.scripts.Kernel.Tasks;
+using Kernel.Payment;
+using Kernel.Products;
 using System;
 using System.Collections.Generic;
 using System.Linq;

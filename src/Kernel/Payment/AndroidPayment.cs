@@ -5,6 +5,7 @@ namespace Kernel.Payment
     using System.Text;
     using Assets.scripts.Kernel.Common;
     using Assets.scripts.Kernel.Products;
+    using global::Kernel.Products;
 
     public class AndroidPayment : PaymentBase
     {

@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace Assets.scripts.Kernel.Common
 {
     /// <summary>

@@ -3,7 +3,7 @@ using System.Collections;
 using Assets.scripts.Kernel.Common;
 using Assets.scripts.Kernel.Networks;
 using Assets.scripts.Kernel.Products;
-using Defaults;
+using static Defaults;
 using UnityEngine;
 
 namespace Assets.scripts.Kernel.Tasks
