@@ -31,7 +31,8 @@ namespace Puzzle.Tests
         /// <summary>Clears every static field of the game, so the next use reads its files again.</summary>
         public static void ForgetSingletons()
         {
-            foreach (var type in typeof(JigsawBehaviour).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+            var plugins = typeof(AndroidMessage).Assembly.GetTypes().Where(t => t.Namespace == null);
+            foreach (var type in typeof(JigsawBehaviour).Assembly.GetTypes().Concat(plugins).Where(t => !t.IsGenericTypeDefinition))
             {
                 foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
                              .Where(f => !f.IsLiteral && !f.IsInitOnly))
@@ -55,6 +56,7 @@ namespace Puzzle.Tests
         {
             Player.Reset();
             Environment.SetEnvironmentVariable("PUZZLE_DATA_PATH", null);
+            Environment.SetEnvironmentVariable("PUZZLE_OFFLINE", null);
             try
             {
                 Directory.Delete(DataPath, true);

@@ -601,7 +601,7 @@ namespace UnityEngine
             {
                 foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    var serialized = (field.IsPublic && (field.Attributes & FieldAttributes.NotSerialized) == 0 && !field.IsInitOnly) || field.IsDefined(typeof(SerializeField), true);
+                    var serialized = (field.IsPublic && !field.IsDefined(typeof(NonSerializedAttribute), false) && !field.IsInitOnly) || field.IsDefined(typeof(SerializeField), true);
                     if (serialized)
                     {
                         field.SetValue(target, Map(field.GetValue(source), map));
@@ -652,7 +652,7 @@ namespace UnityEngine
                 }
                 return copy;
             }
-            if ((type.Attributes & TypeAttributes.Serializable) != 0)
+            if (type.IsDefined(typeof(SerializableAttribute), false))
             {
                 var copy = Activator.CreateInstance(type, true);
                 CopyFields(value, copy, type, map);
