@@ -70,6 +70,8 @@ namespace Assets.scripts
             // in landscape.
             this.RotateButton.onClick.AddListener(() => { this.Rotate(-90f); });
             this.SaveButton.onClick.AddListener(this.DoneCrop);
+            this.DesktopScaleUpButton.onClick.AddListener(this.ScaleUp);
+            this.DesktopScaleDownButton.onClick.AddListener(this.ScaleDown);
         }
 
         private void OnEnable()
