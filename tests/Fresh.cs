@@ -52,8 +52,10 @@ namespace Puzzle.Tests
             return gameObject.AddComponent<T>();
         }
 
+        /// <summary>An exception that the engine only logged fails the test too.</summary>
         public void Dispose()
         {
+            var errors = string.Join(Environment.NewLine, Player.Errors);
             Player.Reset();
             Environment.SetEnvironmentVariable("PUZZLE_DATA_PATH", null);
             Environment.SetEnvironmentVariable("PUZZLE_OFFLINE", null);
@@ -64,6 +66,7 @@ namespace Puzzle.Tests
             catch (IOException)
             {
             }
+            Assert.True(errors.Length == 0, errors);
         }
     }
 }

@@ -81,12 +81,12 @@ namespace Assets.scripts.Kernel.Puzzles
 
         public void DeleteExistedSaveGame()
         {
-            File.Delete(SavePath(SaveName));
+            Delete(SaveName);
         }
 
         public static void DeleteSaveGameByLocalFileName(string fileName)
         {
-            File.Delete(SavePath("local_" + fileName));
+            Delete("local_" + fileName);
         }
 
         public static PuzzleGameLite ExtractPuzzleInfo(PuzzleGame game)
@@ -111,6 +111,14 @@ namespace Assets.scripts.Kernel.Puzzles
         private static string SavePath(string name)
         {
             return Path.Combine(Application.persistentDataPath, SaveFolder, name + ".json");
+        }
+
+        private static void Delete(string name)
+        {
+            if (File.Exists(SavePath(name)))
+            {
+                File.Delete(SavePath(name));
+            }
         }
 
         private static PuzzleGame Read(string path)
