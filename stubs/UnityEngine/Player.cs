@@ -205,8 +205,11 @@ namespace UnityEngine
             var behaviours = ActiveBehaviours();
             foreach (var b in behaviours.Where(b => !b.Started))
             {
-                b.Started = true;
-                Send(b, "Start");
+                if (!b.IsDestroyed && b.isActiveAndEnabled)
+                {
+                    b.Started = true;
+                    Send(b, "Start");
+                }
             }
             SendToActive(behaviours, "Update");
             RunCoroutines();
