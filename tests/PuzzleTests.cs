@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Assets.scripts.Kernel.Persistence;
 using Assets.scripts.Kernel.Puzzles;
+using Assets.scripts.Kernel.Common;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -78,6 +79,46 @@ namespace Puzzle.Tests
                 Assert.Equal(3, solvedPieces);
                 Assert.True(Play.Shown("CongratsPanel"));
                 Assert.False(Play.Shown("StopWatchDisplay"));
+            }
+        }
+
+        [Fact]
+        public void BoardZoomsMovesShowsEdgesAndRescattersLoosePieces()
+        {
+            using (new Fresh())
+            {
+                var puzzle = Play.StartGame(Play.NewGame(Play.Photo("photo.jpg"), 3, 3, false));
+                var camera = puzzle.Camera;
+                var size = camera.orthographicSize;
+                var place = camera.transform.position;
+
+                Player.Scroll(0.5f);
+                Player.Step();
+                Assert.Equal(size / 2, camera.orthographicSize, 3);
+                Assert.False(GameSettings.Instance.DisplayHints.DisplayZoomHintForGameplay);
+
+                Play.Drag(new Vector3(5, 5), new Vector3(105, 5));
+                Assert.True(camera.transform.position.x < place.x);
+                Assert.False(GameSettings.Instance.DisplayHints.DisplayMoveHintForGameplay);
+                Play.Click("BackToDefaultZoomButton");
+                Assert.Equal(size, camera.orthographicSize, 3);
+                Assert.Equal(place, camera.transform.position);
+
+                var edges = Example.Screens.Get<UnityEngine.UI.Toggle>("ToggleEdgePiecesButton");
+                edges.isOn = true;
+                Assert.False(Play.Piece(5).GameObject.activeSelf);
+                Assert.True(Play.Piece(4).GameObject.activeSelf);
+                edges.isOn = false;
+                Assert.True(Play.Piece(5).GameObject.activeSelf);
+
+                Play.Spread();
+                Play.Drag(Play.OnScreen(Play.Piece(1)), Play.OnScreen(Play.Home(Play.Piece(1))));
+                var spread = (Vector2)Play.Piece(9).GameObject.transform.localPosition;
+                Play.Click("ScatterPiecesButton");
+                Assert.Equal(Vector2.zero, (Vector2)Play.Piece(1).GameObject.transform.localPosition);
+                var scattered = (Vector2)Play.Piece(9).GameObject.transform.localPosition;
+                Assert.NotEqual(spread, scattered);
+                Assert.True(scattered.x < -1 || scattered.x > 5 || scattered.y > 1 || scattered.y < -5);
             }
         }
 
