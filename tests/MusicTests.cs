@@ -41,8 +41,8 @@ namespace Puzzle.Tests
         private static MusicPlayer.AudioSourceSilo Track(MusicPlayer player, string name)
         {
             var source = Fresh.Add<AudioSource>(name, player.transform);
-            source.clip = AudioClip.Create(name, 44100, 1, 44100, false);
-            return new MusicPlayer.AudioSourceSilo { Source = source, FadeInTimeInSeconds = 0.5f, FadeOutTimeInSeconds = 0.3f };
+            source.clip = AudioClip.Create(name, 66150, 1, 44100, false);
+            return new MusicPlayer.AudioSourceSilo { Source = source, FadeInTimeInSeconds = 1f, FadeOutTimeInSeconds = 0.3f };
         }
 
         private static void Frames(int count)

@@ -22,6 +22,12 @@ namespace Puzzle.Tests
             Assert.True(Player.StepUntil(BlockingWorkStateManager.Instance.IsAllWorksFinished));
         }
 
+        /// <summary>Steps frames until the condition holds, as long as the network may take.</summary>
+        public static void Until(System.Func<bool> condition)
+        {
+            Assert.True(Player.StepUntil(condition));
+        }
+
         public static void AsGuest()
         {
             Click("PlayAsGuestButton");

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Assets.scripts;
 using Assets.scripts.Kernel.Common;
 using Assets.scripts.Kernel.OwnGallery;
@@ -22,7 +23,7 @@ namespace Puzzle.Tests
                 Scenes.Register();
                 Player.LoadScene("Main");
                 Player.Step();
-                Play.Click("PlayAsGuestButton");
+                Assert.True(Player.Click(Screens.Get<Button>("PlayAsGuestButton")));
                 Assert.True(Player.Click(Screens.Get<Button>("GuestButton")));
                 Assert.True(Play.Shown("LoadingIndicator"));
                 Assert.False(BlockingWorkStateManager.Instance.IsAllWorksFinished());
@@ -73,7 +74,8 @@ namespace Puzzle.Tests
 
                 Play.StartMain();
                 Play.AsGuest();
-                Player.Wait(0.5f);
+                Play.Until(() => new[] { "PhotoPacksRepresentativeImage", "InProgressRepresentativeImage", "OwnPuzzleRepresentativeImage" }
+                    .All(tile => Screens.Get<RawImage>(tile).texture != null));
                 Assert.Equal(75, Screens.Get<RawImage>("PhotoPacksRepresentativeImage").texture.width);
                 Assert.Equal(75, Screens.Get<RawImage>("InProgressRepresentativeImage").texture.width);
                 Assert.Equal(90, Screens.Get<RawImage>("OwnPuzzleRepresentativeImage").texture.width);

@@ -23,15 +23,13 @@ namespace Puzzle.Tests
                 Play.Click("AllPacks");
                 Play.Click("Grid/0/Pack");
                 Play.Click("Grid/0");
-                Player.Wait(0.5f);
+                Play.Until(() => Play.Puzzle.Pieces.Length == 15);
                 Assert.Equal("15", Play.Text("PieceNumberText"));
-                Assert.Equal(15, Play.Puzzle.Pieces.Length);
                 Assert.True(Example.Screens.Get<Button>("SetupDialog/PlayButton").enabled);
 
                 Example.Screens.Get<Slider>("PieceNumberSlider").value = 2;
-                Player.Wait(0.2f);
+                Play.Until(() => Play.Puzzle.Pieces.Length == 60);
                 Assert.Equal("60", Play.Text("PieceNumberText"));
-                Assert.Equal(60, Play.Puzzle.Pieces.Length);
 
                 Play.Click("SetupDialog/CloseButton");
                 Assert.False(Play.Shown("SetupDialog"));
@@ -39,12 +37,10 @@ namespace Puzzle.Tests
                 Assert.Empty(Play.Puzzle.Pieces);
 
                 Play.Click("Grid/0");
-                Player.Wait(0.5f);
+                Play.Until(() => Play.Puzzle.Pieces.Length == 15);
                 Example.Screens.Get<Toggle>("RotationToggle").isOn = true;
                 Play.Click("SetupDialog/PlayButton");
-                Player.Step(2);
-                Assert.Equal("GamePlay", Player.CurrentScene);
-                Assert.Equal(15, Play.Puzzle.Pieces.Length);
+                Play.Until(() => Player.CurrentScene == "GamePlay" && Play.Puzzle.Pieces.Length == 15);
                 Assert.True(Play.Puzzle.Data.Settings.IsPieceRotated);
 
                 Player.Wait(1.5f);
@@ -86,7 +82,7 @@ namespace Puzzle.Tests
 
                 Play.StartMain();
                 Play.AsGuest();
-                Player.Wait(0.5f);
+                Play.Until(() => Example.Screens.Get<RawImage>("InProgressRepresentativeImage").texture != null);
                 Assert.True(Play.Shown("InProgressPuzzles"));
                 Assert.True(Play.Shown("MainView/PlayButton"));
                 Assert.Equal(75, Example.Screens.Get<RawImage>("InProgressRepresentativeImage").texture.width);
@@ -100,8 +96,7 @@ namespace Puzzle.Tests
                 Assert.NotEqual(string.Empty, Play.Text("LastSavedTimeText"));
 
                 Play.Click("ResumeDialog/ResumeButton");
-                Player.Step(3);
-                Assert.Equal("GamePlay", Player.CurrentScene);
+                Play.Until(() => Player.CurrentScene == "GamePlay" && Play.Puzzle.Pieces.Length == 4);
                 Assert.True(Play.Piece(4).IsSolved);
                 Assert.Equal(1, Play.Piece(2).Turns);
                 Assert.Equal(new Vector2(-6, -2), (Vector2)Play.Piece(2).GameObject.transform.localPosition);
