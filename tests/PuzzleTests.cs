@@ -146,6 +146,11 @@ namespace Puzzle.Tests
                 Assert.Equal(4, PuzzleGame.ExtractPuzzleInfo(saved).PieceCount);
                 Assert.True(PuzzleGame.ExtractPuzzleInfo(saved).IsRotated);
 
+                Play.Click("ResumeButton");
+                Assert.False(Play.Shown("PausePopup"));
+                Player.PressKey(KeyCode.Escape);
+                Player.Step();
+                Assert.True(Play.Shown("PausePopup"));
                 Play.Click("QuitButton");
                 Player.Step(2);
                 Assert.Equal("Main", Player.CurrentScene);
