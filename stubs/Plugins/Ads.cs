@@ -14,8 +14,6 @@ public class AdBanner
 
     public bool IsLoaded { get; private set; }
 
-    public bool IsVisible { get; private set; }
-
     /// <summary>Loads the banner; Loaded tells whether it could be had.</summary>
     public void Load()
     {
@@ -29,13 +27,11 @@ public class AdBanner
 
     public void Show()
     {
-        IsVisible = true;
         Debug.Log("Ads: banner shown");
     }
 
     public void Hide()
     {
-        IsVisible = false;
         Debug.Log("Ads: banner hidden");
     }
 }

@@ -200,11 +200,6 @@ namespace UnityEngine
             return Components.FirstOrDefault(type.IsInstanceOfType);
         }
 
-        public T[] GetComponents<T>()
-        {
-            return Components.OfType<T>().ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentsInChildren<T>().FirstOrDefault();
@@ -361,11 +356,6 @@ namespace UnityEngine
         {
             Player.StopCoroutines(this);
         }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     public class YieldInstruction
@@ -465,12 +455,6 @@ namespace UnityEngine
             set { _localScale = value; }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return _localRotation.eulerAngles; }
-            set { _localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 position
         {
             get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
@@ -481,12 +465,6 @@ namespace UnityEngine
         {
             get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
             set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
         }
 
         public Vector3 lossyScale
@@ -505,11 +483,6 @@ namespace UnityEngine
             var inParent = _parent == null ? point : _parent.InverseTransformPoint(point);
             var local = Quaternion.Inverse(_localRotation) * (inParent - _localPosition);
             return new Vector3(local.x / _localScale.x, local.y / _localScale.y, local.z / _localScale.z);
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
         }
 
         public void SetParent(Transform newParent)
@@ -551,11 +524,6 @@ namespace UnityEngine
         public Transform GetChild(int index)
         {
             return _children[index];
-        }
-
-        public int GetSiblingIndex()
-        {
-            return _parent == null ? 0 : _parent._children.IndexOf(this);
         }
 
         /// <summary>The child at a path of names such as "Badge/HorizontalLayout/PieceNumber", or null.</summary>

@@ -55,7 +55,6 @@ namespace UnityEngine
             Screen.width = 1280;
             Screen.height = 800;
             AudioSource.All.Clear();
-            UI.Selectable.Selected = null;
             QualitySettings.SetQualityLevel(3);
             SystemInfo.graphicsPixelFillrate = -1;
             SystemInfo.graphicsShaderLevel = 30;

@@ -165,10 +165,6 @@ namespace UnityEngine
     {
     }
 
-    public class Shader : Object
-    {
-    }
-
     public class Material : Object
     {
         public Material()
@@ -198,14 +194,6 @@ namespace UnityEngine
         private Material _sharedMaterial;
 
         private bool _instanced;
-
-        public bool enabled = true;
-
-        public Material sharedMaterial
-        {
-            get { return _sharedMaterial; }
-            set { _sharedMaterial = value; }
-        }
 
         /// <summary>Reading it gives this renderer its own copy, as the engine does.</summary>
         public Material material
@@ -289,6 +277,5 @@ namespace UnityEngine
     {
         public float alpha = 1;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }

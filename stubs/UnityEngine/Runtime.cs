@@ -90,11 +90,6 @@ namespace UnityEngine
             }
         }
 
-        public static string loadedLevelName
-        {
-            get { return Player.CurrentScene; }
-        }
-
         /// <summary>The scene is swapped at the end of the frame.</summary>
         public static void LoadLevel(string name)
         {
@@ -165,11 +160,6 @@ namespace UnityEngine
         public static int touchCount
         {
             get { return _touches.Length; }
-        }
-
-        public static Touch[] touches
-        {
-            get { return _touches.ToArray(); }
         }
 
         public static Touch GetTouch(int index)
@@ -271,11 +261,6 @@ namespace UnityEngine
         public static void Log(object message)
         {
             Write(message);
-        }
-
-        public static void LogWarning(object message)
-        {
-            Write("Warning: " + message);
         }
 
         public static void LogError(object message)

@@ -22,11 +22,6 @@ namespace UnityEngine.Events
             _persistent.Add(new KeyValuePair<Object, string>(target, methodName));
         }
 
-        public int GetPersistentEventCount()
-        {
-            return _persistent.Count;
-        }
-
         protected void InvokePersistent(object[] args)
         {
             foreach (var call in _persistent.ToList())
@@ -148,15 +143,7 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        internal static Selectable Selected;
-
         public bool interactable = true;
-
-        /// <summary>The control that was selected last; the player shows it highlighted.</summary>
-        public static Selectable current
-        {
-            get { return Selected; }
-        }
 
         /// <summary>Usable unless it or a canvas group above it is switched off.</summary>
         public bool IsInteractable()
@@ -172,9 +159,9 @@ namespace UnityEngine.UI
             return interactable;
         }
 
+        /// <summary>Nothing is drawn, so the highlight is not kept.</summary>
         public void Select()
         {
-            Selected = this;
         }
     }
 

@@ -18,11 +18,6 @@ namespace UnityEngine
             _fields.Add(new KeyValuePair<string, string>(fieldName, value));
         }
 
-        public void AddField(string fieldName, int value)
-        {
-            AddField(fieldName, value.ToString());
-        }
-
         public byte[] data
         {
             get
@@ -32,7 +27,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         private readonly Task _request;
@@ -66,16 +61,6 @@ namespace UnityEngine
             get { return bytes == null ? string.Empty : Encoding.UTF8.GetString(bytes); }
         }
 
-        public Texture2D texture
-        {
-            get
-            {
-                var texture = new Texture2D(2, 2);
-                texture.LoadImage(bytes ?? new byte[0]);
-                return texture;
-            }
-        }
-
         private async Task Run(WWWForm form)
         {
             try
@@ -101,10 +86,6 @@ namespace UnityEngine
             {
                 error = e.Message;
             }
-        }
-
-        public void Dispose()
-        {
         }
     }
 }
