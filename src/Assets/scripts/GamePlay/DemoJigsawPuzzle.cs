@@ -373,26 +373,19 @@ namespace Assets.scripts.GamePlay
             {
                 var across = (float)_random.NextDouble();
                 var depth = PieceDistance + (float)_random.NextDouble() * (ScatterMargin - PieceDistance * 1.5f);
-                switch (_random.Next(4))
+                var sides = new[]
                 {
-                    case 0:
-                        SetPosition(piece, new Vector2(-depth, -across * height));
-                        break;
-                    case 1:
-                        SetPosition(piece, new Vector2(width + depth, -across * height));
-                        break;
-                    case 2:
-                        SetPosition(piece, new Vector2(across * width, depth));
-                        break;
-                    default:
-                        SetPosition(piece, new Vector2(across * width, -height - depth));
-                        break;
-                }
+                    new Vector2(-depth, -across * height),
+                    new Vector2(width + depth, -across * height),
+                    new Vector2(across * width, depth),
+                    new Vector2(across * width, -height - depth)
+                };
+                var side = sides[_random.Next(sides.Length)];
                 if (Data.Settings.IsPieceRotated)
                 {
                     piece.Turns = _random.Next(4);
-                    SetPosition(piece, Position(piece));
                 }
+                SetPosition(piece, side);
             }
         }
 

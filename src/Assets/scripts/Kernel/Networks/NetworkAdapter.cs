@@ -48,11 +48,12 @@ namespace Assets.scripts.Kernel.Networks
 
         public static void ClosePuzzleServiceConnections(string requestGroup)
         {
+            var group = requestGroup ?? string.Empty;
             List<HttpAsyncClient> clients;
-            if (Connections.TryGetValue(requestGroup ?? string.Empty, out clients))
+            if (Connections.TryGetValue(group, out clients))
             {
                 clients.ForEach(client => client.Close());
-                Connections.Remove(requestGroup ?? string.Empty);
+                Connections.Remove(group);
             }
         }
     }

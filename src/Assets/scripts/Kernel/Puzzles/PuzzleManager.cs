@@ -114,8 +114,7 @@ namespace Assets.scripts.Kernel.Puzzles
             Puzzle.Solved -= OnSolved;
             var history = CreateHistory();
             history.CompletedOn = DateTime.UtcNow;
-            var user = GameSettings.Instance.User;
-            StartCoroutine(StatisticManager.ProcessHistoryData(user != null ? user.UserId : (int?)null, this, history));
+            StartCoroutine(StatisticManager.ProcessHistoryData(history.UserId, this, history));
         }
 
         private PlayHistory CreateHistory()
