@@ -111,6 +111,8 @@ namespace Example
             var start = Fill(View<StartView>(null, StatusType.Type.Start, layer.transform), "PlayButton");
             var main = Fill(View<MainView>("PUZZLES", StatusType.Type.Tab, layer.transform), "AdsPlaceHolder", "PlayButton");
             main.InProgressPuzzles.AddComponent<Button>();
+            main.AdFreeButton.gameObject.AddComponent<Image>();
+            main.AdFreeButton.gameObject.AddComponent<DiffButton>();
             main.PlayButton.AddComponent<Button>();
             main.GridLayout.cellSize = new Vector2(600, 200);
             main.ScrollContent = main.GridLayout.GetComponent<RectTransform>();

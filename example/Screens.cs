@@ -50,6 +50,7 @@ namespace Example
                 var toggle = go.GetComponent<Toggle>();
                 var slider = go.GetComponent<Slider>();
                 var raw = go.GetComponent<RawImage>();
+                var image = go.GetComponent<Image>();
                 if (text != null)
                 {
                     lines.Add(path + ": \"" + text.text.Replace("\n", " ") + "\"");
@@ -65,6 +66,10 @@ namespace Example
                 if (slider != null)
                 {
                     lines.Add(path + " = " + slider.value.ToString(CultureInfo.InvariantCulture));
+                }
+                if (image != null && image.color.a < 1)
+                {
+                    lines.Add(path + " <alpha " + image.color.a.ToString(CultureInfo.InvariantCulture) + ">");
                 }
                 if (raw != null)
                 {

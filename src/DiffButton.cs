@@ -15,49 +15,45 @@ public class DiffButton : JigsawBehaviour
         SetColor(0.9f);
     }
 
-    /// <summary>
-    /// This name and the alpha do not match: Opacity80 sets 0.7 and Opacity70 sets 0.8. The same
-    /// swap repeats down the list, so check the value rather than the name.
-    /// </summary>
     private void Opacity80()
-    {
-        SetColor(0.7f);
-    }
-
-    private void Opacity70()
     {
         SetColor(0.8f);
     }
 
-    private void Opacity60()
+    private void Opacity70()
     {
-        SetColor(0.5f);
+        SetColor(0.7f);
     }
 
-    private void Opacity50()
+    private void Opacity60()
     {
         SetColor(0.6f);
     }
 
-    private void Opacity40()
+    private void Opacity50()
     {
-        SetColor(0.3f);
+        SetColor(0.5f);
     }
 
-    private void Opacity30()
+    private void Opacity40()
     {
         SetColor(0.4f);
     }
 
+    private void Opacity30()
+    {
+        SetColor(0.3f);
+    }
+
     private void Opacity20()
     {
-        SetColor(0.1f);
+        SetColor(0.2f);
     }
 
 
     private void Opacity10()
     {
-        SetColor(0.2f);
+        SetColor(0.1f);
     }
 
 

@@ -164,8 +164,7 @@ public class MainView : JigsawBehaviour, IAdBannerVisibilityDependent, IProducts
 
                     var button = PlayButton.GetComponent<Button>();
                     var puzzleBehaviour = new CommonPuzzleBehaviour();
-                    // A listener is added on every rebuild, so after several rebuilds one click
-                    // can call LoadSavedPuzzle more than once.
+                    button.onClick.RemoveAllListeners();
                     button.onClick.AddListener(()  => puzzleBehaviour.LoadSavedPuzzle(result));
 
                     if (!string.IsNullOrEmpty(result.LocalImagePath))

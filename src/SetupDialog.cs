@@ -54,6 +54,7 @@ public class SetupDialog : ModalDialog
     {
         gameObject.SetActive(true);
         _image = data;
+        PlayButton.enabled = false;
     }
 
     /// <summary>

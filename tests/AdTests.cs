@@ -70,6 +70,19 @@ namespace Puzzle.Tests
         }
 
         [Fact]
+        public void WithoutTheServiceTheBuiltInDefaultsHoldAdsBackForTwoGames()
+        {
+            using (new Fresh())
+            {
+                new Service().Dispose();
+                StartWithAds();
+                Play.AsGuest();
+                Assert.Equal(0, _interstitials);
+                Assert.False(BannerShown);
+            }
+        }
+
+        [Fact]
         public void InterstitialsFollowTheirSwitchesAndTheSolvedGames()
         {
             using (new Fresh())

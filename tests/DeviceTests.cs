@@ -64,14 +64,16 @@ namespace Puzzle.Tests
         public void DiffButtonAnimationEventsSetTheImageAlpha()
         {
             using (new Fresh())
+            using (new Service())
             {
-                var image = Fresh.Add<Image>("Diff");
-                image.gameObject.AddComponent<DiffButton>();
-
-                image.gameObject.SendMessage("Opacity80");
-                Assert.Equal(0.7f, image.color.a);
-                image.gameObject.SendMessage("Opacity0");
-                Assert.Equal(0f, image.color.a);
+                Play.StartMain();
+                Play.AsGuest();
+                var image = Example.Screens.Get<Image>("AdFreeButton");
+                foreach (var alpha in new[] { 100, 90, 80, 70, 60, 50, 40, 30, 20, 10, 0 })
+                {
+                    image.gameObject.SendMessage("Opacity" + alpha);
+                    Assert.Equal(alpha / 100f, image.color.a);
+                }
             }
         }
     }

@@ -106,6 +106,22 @@ namespace Puzzle.Tests
         }
 
         [Fact]
+        public void WidePhotoLargerThanTheFrameCoversIt()
+        {
+            using (new Fresh())
+            {
+                Quarters("wider.png", 1000, 500);
+                Play.StartMain();
+                Play.AsGuest();
+                Play.Click("MainView/AddPuzzleButton");
+                Assert.Equal(new Vector2(960, 480), Screens.Get<RawImage>("EditDialog/Photo").rectTransform.rect.size);
+                Play.Click("EditDialog/SaveButton");
+                var cropped = OwnPuzzleManager.LoadAllLocalImageData().Single().FilePath.LoadTexture();
+                Assert.Equal(new Vector2(800, 480), new Vector2(cropped.width, cropped.height));
+            }
+        }
+
+        [Fact]
         public void PortraitPhotoIsTurnedAndPlayedAtOnce()
         {
             using (new Fresh())

@@ -151,6 +151,8 @@ namespace Puzzle.Tests
                 Player.PressKey(KeyCode.Escape);
                 Player.Step();
                 Assert.True(Play.Shown("PausePopup"));
+                Player.Wait(1);
+                Assert.InRange(Play.Puzzle.Data.TotalPlayingTime.TotalSeconds, 1.9, 2.2);
                 Play.Click("QuitButton");
                 Player.Step(2);
                 Assert.Equal("Main", Player.CurrentScene);

@@ -41,12 +41,17 @@ namespace Puzzle.Tests
             using (new Fresh())
             using (new Service())
             {
+                Play.StartMain();
+                Play.Click("PlayFacebookButtton");
+                Assert.True(Player.StepUntil(() => Play.Shown("MainView")));
+                Assert.Null(GameSettings.Instance.User);
+                Player.PressKey(KeyCode.Escape);
+                Player.Step(2);
                 Environment.SetEnvironmentVariable("PUZZLE_SOCIAL_PROFILE", "fb-77,Ann,Smith");
                 try
                 {
-                    Play.StartMain();
                     Play.Click("PlayFacebookButtton");
-                    Assert.True(Player.StepUntil(() => Play.Shown("MainView")));
+                    Play.Until(() => Play.Shown("MainView") && GameSettings.Instance.User != null);
                 }
                 finally
                 {
@@ -164,24 +169,27 @@ namespace Puzzle.Tests
         }
 
         [Fact]
-        public void TwitterLoginSetsTheUser()
+        public void TwitterButtonSignsInAndShowsTheName()
         {
             using (new Fresh())
             using (new Service())
             {
+                Play.StartMain();
+                Play.AsGuest();
+                Play.Click("SocialButton");
                 Environment.SetEnvironmentVariable("PUZZLE_SOCIAL_PROFILE", "tw-5,Bo,Lee");
                 try
                 {
-                    var twitter = new Twitter();
-                    twitter.Init();
-                    twitter.Login();
-                    Assert.True(Player.StepUntil(() => GameSettings.Instance.User != null));
+                    Play.Click("TwitterButton");
+                    Assert.False(Play.Shown("SocialDialog"));
+                    Play.Until(() => GameSettings.Instance.User != null);
                 }
                 finally
                 {
                     Environment.SetEnvironmentVariable("PUZZLE_SOCIAL_PROFILE", null);
                 }
-                Assert.Equal("Bo Lee", GameSettings.Instance.User.FirstName);
+                Player.Step();
+                Assert.Equal("Bo Lee", Play.Text("LoginText"));
                 Assert.Equal(SocialType.Twitter, GameSettings.Instance.User.SocialType);
                 Assert.Equal(1, GameSettings.Instance.User.UserId);
             }

@@ -23,9 +23,10 @@ namespace Puzzle.Tests
                 Play.Click("AllPacks");
                 Play.Click("Grid/0/Pack");
                 Play.Click("Grid/0");
+                Assert.False(PlayButtonEnabled);
                 Play.Until(() => Play.Puzzle.Pieces.Length == 15);
                 Assert.Equal("15", Play.Text("PieceNumberText"));
-                Assert.True(Example.Screens.Get<Button>("SetupDialog/PlayButton").enabled);
+                Assert.True(PlayButtonEnabled);
 
                 Example.Screens.Get<Slider>("PieceNumberSlider").value = 2;
                 Play.Until(() => Play.Puzzle.Pieces.Length == 60);
@@ -37,6 +38,7 @@ namespace Puzzle.Tests
                 Assert.Empty(Play.Puzzle.Pieces);
 
                 Play.Click("Grid/0");
+                Assert.False(PlayButtonEnabled);
                 Play.Until(() => Play.Puzzle.Pieces.Length == 15);
                 Example.Screens.Get<Toggle>("RotationToggle").isOn = true;
                 Play.Click("SetupDialog/PlayButton");
@@ -100,6 +102,33 @@ namespace Puzzle.Tests
                 Assert.True(Play.Piece(4).IsSolved);
                 Assert.Equal(1, Play.Piece(2).Turns);
                 Assert.Equal(new Vector2(-6, -2), (Vector2)Play.Piece(2).GameObject.transform.localPosition);
+            }
+        }
+
+        private static bool PlayButtonEnabled
+        {
+            get { return Example.Screens.Get<Button>("SetupDialog/PlayButton").enabled; }
+        }
+
+        [Fact]
+        public void OneTapOnTheInProgressTileStartsTheSavedGameOnce()
+        {
+            using (new Fresh())
+            using (new Service())
+            {
+                var saved = PuzzleGame.CreateDefault(1);
+                saved.Settings.JigsawModelName = "ancient";
+                saved.Settings.Size = new Vector2(2, 2);
+                saved.Save();
+
+                Play.StartMain();
+                Play.AsGuest();
+                Play.Click("SettingsButton");
+                Play.Click("PuzzlesButton");
+                Player.Wait(0.3f);
+                Play.Click("MainView/PlayButton");
+                Play.Until(() => Player.CurrentScene == "GamePlay" && Play.Puzzle.Pieces.Length == 4);
+                Assert.Single(Object.FindObjectsOfType<PuzzleManager>());
             }
         }
 

@@ -33,6 +33,29 @@ namespace Puzzle.Tests
             }
         }
 
+        [Fact]
+        public void QuitGameKeptOnTheDeviceIsNotCountedAsSolved()
+        {
+            using (new Fresh())
+            {
+                new Service().Dispose();
+                Play.StartGame(Play.NewGame(Play.Photo("quit.jpg"), 2, 2, false));
+                Player.Wait(0.3f);
+                Play.Click("PauseButton");
+                Play.Click("QuitButton");
+                Player.Step(2);
+                Play.StartGame(Play.NewGame(Play.Photo("solved.jpg"), 2, 2, false));
+                Player.Wait(0.3f);
+                Play.SolveAll();
+                Play.Until(() => LocalRepository.IsLocalStatsAvailable(null));
+
+                var own = Newtonsoft.Json.JsonConvert.DeserializeObject<PackStatistic[]>(
+                    File.ReadAllText(LocalRepositoryPath.GetStatDataFilePathByUserId(null))).Single();
+                Assert.Equal("solved.jpg", own.PhotoStatisticList.Single().LocalFileName);
+                Assert.Equal(1, own.TotalSolved);
+            }
+        }
+
         private static void AssertStatistics(PackStatistic[] statistics)
         {
             var pack = statistics.Single(s => s.PackId == 1);

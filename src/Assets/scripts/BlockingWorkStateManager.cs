@@ -28,8 +28,7 @@ namespace Assets.scripts
         public void RegisterWork(WorkId workId)
         {
             JPLog.Debug("RegisterWork: " + workId);
-            // Add throws if the same work is registered twice.
-            _currentWorks.Add(workId, WorkState.Loading);
+            _currentWorks[workId] = WorkState.Loading;
         }
 
         public void NotifyWorkDone(WorkId workId)

@@ -280,7 +280,8 @@ namespace Assets.scripts
             // Picks the side to match so the photo covers the frame at the texture's aspect.
             // Example: frame 800x600, texture 400x200: at width 800 the height would be 400, under
             // 600, so height is matched and the photo becomes 1200x600.
-            if (texture.width < this.Frame.rect.width && texture.height < this.Frame.rect.height)
+            if (texture.width < this.Frame.rect.width && texture.height < this.Frame.rect.height ||
+                texture.width > this.Frame.rect.width && texture.height > this.Frame.rect.height)
             {
                 float widthOfTheorySize = this.GetRatioReservedHeight(this.Frame.rect.width,
                     new Vector2(texture.width, texture.height));
@@ -295,10 +296,9 @@ namespace Assets.scripts
                     this.ScaleByHeight(texture);
                 }
             }
-            else if (texture.width > this.Frame.rect.width && texture.height > this.Frame.rect.height ||
-                     texture.width <= this.Frame.rect.width)
+            else if (texture.width <= this.Frame.rect.width)
             {
-                // Both sides larger, or width not larger than the frame: the width is matched.
+                // Width not larger than the frame: the width is matched.
                 this.ScaleByWidth(texture);
             }
             else if (texture.height <= this.Frame.rect.height)

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 namespace Assets.scripts
 {
     /// <summary>
-    /// Sign-in pop-up. Only the Facebook button gets a click handler here.
+    /// Sign-in pop-up. The Facebook and Twitter buttons get click handlers here.
     /// </summary>
     public class SocialDialog : ModalDialog
     {
@@ -21,6 +21,8 @@ namespace Assets.scripts
 
         private FacebookConnector _facebookConnector;
 
+        private Twitter _twitter;
+
         public event EventHandler Closed;
 
         public Button CloseButton;
@@ -34,8 +36,10 @@ namespace Assets.scripts
         {
             base.OnAwake();
             FacebookButton.onClick.AddListener(FacebookLoginButtonClick);
+            TwitterButton.onClick.AddListener(TwitterLoginButtonClick);
             CloseButton.onClick.AddListener(Close);
             _facebookConnector = new FacebookConnector();
+            _twitter = new Twitter();
         }
 
         private void OnEnable()
@@ -100,6 +104,14 @@ namespace Assets.scripts
                 AppNotification.Current.Info(this, AlreadyLoggedInMessage);
                 Close();
             }
+        }
+
+        private void TwitterLoginButtonClick()
+        {
+            JPLog.Debug("TwitterLoginButtonClick");
+            _twitter.Init();
+            _twitter.Login();
+            Close();
         }
 
         private void OnInitCompleted()

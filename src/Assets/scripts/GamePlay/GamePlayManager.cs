@@ -108,9 +108,7 @@ namespace Assets.scripts.GamePlay
         {
             if (Input.GetKeyDown(KeyCode.Escape))
             {
-                // Escape calls the pause handler directly, so the popup appears without
-                // _puzzleManager.PauseGame being called.
-                PuzzleOnPaused(this, EventArgs.Empty); 
+                OnPauseButtonClicked();
             }
         }
 

@@ -85,7 +85,7 @@ namespace Assets.scripts.Kernel.Persistence
             {
                 PackStatistic[] allStats = args.AllStats;
                 var packStatistics = allStats.ToList();
-                foreach (PlayHistory history in datas)
+                foreach (PlayHistory history in datas.Where(h => h.CompletedOn != null))
                 {
                     var packFound = false;
                     foreach (PackStatistic packStatistic in packStatistics)

@@ -53,7 +53,8 @@ namespace Assets.scripts.Kernel.Tasks
             var configurationsDefault = new[]
             {
                 new Configuration("ads", "banner_enable", "true"),
-                new Configuration("ads", "game_count", "2"),
+                new Configuration("ads", "game_count_banner", "2"),
+                new Configuration("ads", "game_count_interstitial", "2"),
                 new Configuration("ads", "interstitial_after_game", "true"),
                 new Configuration("ads", "interstitial_before_game", "true"),
                 new Configuration("ads", "interstitial_enable", "true"),
