@@ -14,14 +14,14 @@ namespace Example
         {
             Scenes.Register();
             Player.LoadScene("Main");
-            Player.Step(2);
+            Player.Wait(2 * Player.FrameTime);
             Console.WriteLine("> " + Screens.Showing());
             string line;
             while (!Player.QuitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
             {
                 var before = Screens.Showing();
                 Console.WriteLine(Commands.Run(line.Trim()));
-                Player.Step(2);
+                Player.Wait(2 * Player.FrameTime);
                 var after = Screens.Showing();
                 if (after != before)
                 {

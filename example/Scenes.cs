@@ -96,7 +96,10 @@ namespace Example
             {
                 var source = new GameObject(n).AddComponent<AudioSource>();
                 source.transform.SetParent(music.transform, false);
-                source.clip = Silence(n, 90);
+                // A little over 10 s, off the frame ticks, so the clip's end doesn't race the
+                // player's stopwatch; the volume starts silent, as the scene sets it.
+                source.clip = Silence(n, 10.008f);
+                source.volume = 0;
                 return new MusicPlayer.AudioSourceSilo { Source = source };
             }).ToArray();
             var settings = new GameObject("Settings").AddComponent<SettingsController>();
@@ -109,11 +112,14 @@ namespace Example
             var toggle = new GameObject("ViewToggle").AddComponent<ViewToggle>();
 
             var start = Fill(View<StartView>(null, StatusType.Type.Start, layer.transform), "PlayButton");
+            start.PlayAsGuestButton.transform.SetParent(start.LoginButtons.transform, false);
+            start.PlayFacebookButtton.transform.SetParent(start.LoginButtons.transform, false);
             var main = Fill(View<MainView>("PUZZLES", StatusType.Type.Tab, layer.transform), "AdsPlaceHolder", "PlayButton");
             main.InProgressPuzzles.AddComponent<Button>();
             main.AdFreeButton.gameObject.AddComponent<Image>();
             main.AdFreeButton.gameObject.AddComponent<DiffButton>();
             main.PlayButton.AddComponent<Button>();
+            main.PlayButton.transform.SetParent(main.InProgressPuzzles.transform, false);
             main.GridLayout.cellSize = new Vector2(600, 200);
             main.ScrollContent = main.GridLayout.GetComponent<RectTransform>();
             foreach (var tile in new[] { main.AllPacks.transform, main.InProgressPuzzles.transform, main.MyGalleryButton.transform })
@@ -196,7 +202,8 @@ namespace Example
             toggle.RatingDialog = Fill(Add<RatingDialog>("RatingDialog", canvas.transform, false));
 
             var reminder = Add<LoginReminderDialog>("LoginReminderDialog", canvas.transform, false);
-            Button("FacebookButton", reminder.transform, start, "PlayWithFacebook");
+            var facebook = Button("FacebookButton", reminder.transform, reminder, "Close");
+            Wire(facebook, start, "PlayWithFacebook");
             var guest = Button("GuestButton", reminder.transform, reminder, "Close");
             Wire(guest, start, "Play");
             Button("CloseButton", reminder.transform, reminder, "Close");

@@ -83,6 +83,30 @@ namespace Puzzle.Tests
         }
 
         [Fact]
+        public void ConfiguredBannerListHoldsAfterAGame()
+        {
+            using (new Fresh())
+            using (new Service(c => c.Replace("StartView, DetailView", "StartView, PackView")))
+            {
+                StartWithAds();
+                Play.AsGuest();
+                Play.Click("AllPacks");
+                Assert.False(BannerShown);
+
+                Play.StartGame(Play.NewGame(Play.Photo("own.jpg"), 2, 2, false));
+                Player.Wait(0.3f);
+                Play.Click("PauseButton");
+                Play.Click("QuitButton");
+                Player.Step(2);
+                Play.AsGuest();
+                Play.Until(() => Play.Shown("MainView"));
+                Assert.True(BannerShown);
+                Play.Click("AllPacks");
+                Assert.False(BannerShown);
+            }
+        }
+
+        [Fact]
         public void InterstitialsFollowTheirSwitchesAndTheSolvedGames()
         {
             using (new Fresh())

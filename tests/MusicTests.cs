@@ -1,4 +1,3 @@
-using System.Threading;
 using Assets.scripts;
 using UnityEngine;
 using Xunit;
@@ -8,7 +7,7 @@ namespace Puzzle.Tests
     public class MusicTests
     {
         [Fact]
-        public void MusicPlayerFadesInAndMovesThroughItsTracks()
+        public void MusicPlayerFadesCrossesOverAndLoopsBackToTheFirstTrack()
         {
             using (new Fresh())
             {
@@ -16,49 +15,45 @@ namespace Puzzle.Tests
                 Player.Build(() =>
                 {
                     player = Fresh.Add<MusicPlayer>("Music");
+                    player.IsLooped = true;
                     player.AudioSources = new[] { Track(player, "first"), Track(player, "second") };
                 });
                 var first = player.AudioSources[0].Source;
                 var second = player.AudioSources[1].Source;
-                Player.FrameTime = 0.02f;
+                Player.FrameTime = 0.1f;
 
                 player.Play();
-                Frames(8);
-                Assert.Equal(MusicPlayer.State.Playing, player.CurrentState);
-                Assert.True(first.isPlaying);
+                Frames(player, () => first.time > 0.25f);
                 Assert.InRange(first.volume, 0.01f, 0.69f);
                 Assert.False(second.isPlaying);
 
-                Assert.True(FramesUntil(() => second.isPlaying));
+                Assert.True(Frames(player, () => second.isPlaying));
                 Assert.True(first.isPlaying);
-
-                Assert.True(FramesUntil(() => player.CurrentState == MusicPlayer.State.Stopping));
-                Assert.False(first.isPlaying);
-                Assert.False(second.isPlaying);
+                Assert.True(Frames(player, () => !first.isPlaying));
+                Assert.True(Frames(player, () => first.isPlaying));
+                Assert.True(second.isPlaying);
             }
         }
 
+        /// <summary>Tracks of 1.45 s with their fade edges between the 0.1 s frames.</summary>
         private static MusicPlayer.AudioSourceSilo Track(MusicPlayer player, string name)
         {
             var source = Fresh.Add<AudioSource>(name, player.transform);
-            source.clip = AudioClip.Create(name, 66150, 1, 44100, false);
-            return new MusicPlayer.AudioSourceSilo { Source = source, FadeInTimeInSeconds = 1f, FadeOutTimeInSeconds = 0.3f };
+            source.clip = AudioClip.Create(name, 63945, 1, 44100, false);
+            source.volume = 0;
+            return new MusicPlayer.AudioSourceSilo { Source = source, FadeInTimeInSeconds = 0.45f, FadeOutTimeInSeconds = 0.3f };
         }
 
-        private static void Frames(int count)
+        /// <summary>Frames in real time until the condition holds; no playing track leaves 0..0.7 meanwhile.</summary>
+        private static bool Frames(MusicPlayer player, System.Func<bool> condition)
         {
-            for (var i = 0; i < count; i++)
+            for (var i = 0; i < 30 && !condition(); i++)
             {
-                Thread.Sleep(20);
-                Player.Step();
-            }
-        }
-
-        private static bool FramesUntil(System.Func<bool> condition)
-        {
-            for (var i = 0; i < 300 && !condition(); i++)
-            {
-                Frames(1);
+                Player.Wait(Player.FrameTime);
+                foreach (var silo in player.AudioSources)
+                {
+                    Assert.InRange(silo.Source.volume, 0f, 0.7f);
+                }
             }
             return condition();
         }

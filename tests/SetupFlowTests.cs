@@ -86,7 +86,7 @@ namespace Puzzle.Tests
                 Play.AsGuest();
                 Play.Until(() => Example.Screens.Get<RawImage>("InProgressRepresentativeImage").texture != null);
                 Assert.True(Play.Shown("InProgressPuzzles"));
-                Assert.True(Play.Shown("MainView/PlayButton"));
+                Assert.True(Play.Shown("InProgressPuzzles/PlayButton"));
                 Assert.Equal(75, Example.Screens.Get<RawImage>("InProgressRepresentativeImage").texture.width);
 
                 Play.Click("InProgressPuzzles");
@@ -126,7 +126,7 @@ namespace Puzzle.Tests
                 Play.Click("SettingsButton");
                 Play.Click("PuzzlesButton");
                 Player.Wait(0.3f);
-                Play.Click("MainView/PlayButton");
+                Play.Click("InProgressPuzzles/PlayButton");
                 Play.Until(() => Player.CurrentScene == "GamePlay" && Play.Puzzle.Pieces.Length == 4);
                 Assert.Single(Object.FindObjectsOfType<PuzzleManager>());
             }

@@ -28,8 +28,8 @@ namespace Puzzle.Tests
         public void StartLoadsConfigurationsAndPacksAndStartsAgainOfflineFromTheCache()
         {
             using (var fresh = new Fresh())
+            using (new Service())
             {
-                var service = new Service();
                 Assert.True(Start());
                 Assert.Equal(new[] { "StartView", " DetailView" }, ConfigurationsManager.Current.GetValue(
                     ConfigurationGroups.Ads.GetCustomText(), ConfigurationKeys.BannerDisableViews.GetCustomText(), ConfigurationsManager.CommaStringArrayParser));
@@ -37,13 +37,13 @@ namespace Puzzle.Tests
                 Assert.Equal(new[] { 1, 2 }, ProductsManager.Current.DisplayablePacks.Select(p => p.PackInfo.Id));
                 Assert.True(File.Exists(Path.Combine(fresh.DataPath, "_CachedPhotoInfos.json")));
 
-                service.Dispose();
                 Player.Reset();
                 Fresh.ForgetSingletons();
                 Environment.SetEnvironmentVariable("PUZZLE_OFFLINE", "1");
                 Assert.True(Start());
                 Assert.Equal(new[] { 1, 2 }, ProductsManager.Current.PhotoPacks.Select(p => p.PackInfo.Id));
                 Assert.Null(ConfigurationsManager.Current.GetValue("ads", "interstitial_game_interval", ConfigurationsManager.IntegerParse));
+                Assert.Equal(2, ConfigurationsManager.Current.GetValue("ads", "game_count_banner", ConfigurationsManager.IntegerParse));
             }
         }
 

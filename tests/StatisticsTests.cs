@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Assets.scripts.Kernel.Common;
 using Assets.scripts.Kernel.Persistence;
+using Assets.scripts.Kernel.Puzzles;
 using Assets.scripts.Kernel.Stats;
 using UnityEngine;
 using Xunit;
@@ -56,6 +57,32 @@ namespace Puzzle.Tests
             }
         }
 
+        [Fact]
+        public void QuitGameReachesTheServiceOnceAndLeavesTheDevice()
+        {
+            using (new Fresh())
+            using (var service = new Service())
+            {
+                Play.StartMain();
+                var game = PuzzleGame.CreateDefault(1);
+                game.Settings.JigsawModelName = "ancient";
+                game.Settings.Size = new Vector2(2, 2);
+                Play.StartGame(game);
+                Play.Until(() => Play.Puzzle.Pieces.Length == 4);
+                Play.Click("PauseButton");
+                var release = service.Hold();
+                Play.Click("QuitButton");
+                Player.Step(2);
+                Assert.Equal("Main", Player.CurrentScene);
+                release();
+                Play.Until(() => !File.Exists(LocalRepositoryPath.GetRawDataFilePath()));
+
+                var pack = Statistics(Fresh.Add<JigsawBehaviour>("Runner"), null).Single(s => s.PackId == 1);
+                Assert.Equal(1, pack.TotalPlayed);
+                Assert.Equal(0, pack.TotalSolved);
+            }
+        }
+
         private static void AssertStatistics(PackStatistic[] statistics)
         {
             var pack = statistics.Single(s => s.PackId == 1);
@@ -87,10 +114,10 @@ namespace Puzzle.Tests
             Assert.True(Player.StepUntil(() => !File.Exists(LocalRepositoryPath.GetRawDataFilePath())));
         }
 
-        private static PackStatistic[] Statistics(JigsawBehaviour runner)
+        private static PackStatistic[] Statistics(JigsawBehaviour runner, int? userId = UserId)
         {
             PackStatistic[] statistics = null;
-            new StatisticManager().GetAllPackStatistic(UserId, runner, (sender, args) => statistics = args.AllStats);
+            new StatisticManager().GetAllPackStatistic(userId, runner, (sender, args) => statistics = args.AllStats);
             Assert.True(Player.StepUntil(() => statistics != null));
             return statistics;
         }

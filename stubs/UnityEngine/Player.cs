@@ -114,13 +114,22 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Steps frames until the time has passed on the frame clock.</summary>
+        /// <summary>
+        /// Steps frames until the time has passed on the frame clock, each frame taking its
+        /// FrameTime of real time, as the engine's frames do.
+        /// </summary>
         public static void Wait(float seconds)
         {
             var end = Time.time + seconds;
-            while (Time.time < end - 1e-4f)
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (var frames = 1; Time.time < end - 1e-4f; frames++)
             {
                 StepOne();
+                var ahead = frames * FrameTime - clock.Elapsed.TotalSeconds;
+                if (ahead > 0)
+                {
+                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+                }
             }
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the game engine (UnityEngine): WWW and WWWForm over real HTTP. A request runs in the
 // background; a coroutine that yields it waits until it is done. Form fields are posted url-encoded.
+// Without a network (PUZZLE_OFFLINE=1) a request ends at once with an error.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -63,6 +64,11 @@ namespace UnityEngine
 
         private async Task Run(WWWForm form)
         {
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                error = "No network";
+                return;
+            }
             try
             {
                 HttpResponseMessage response;

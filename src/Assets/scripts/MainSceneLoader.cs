@@ -6,8 +6,9 @@ using Assets.scripts.Kernel.Tasks;
 namespace Assets.scripts
 {
     /// <summary>
-    /// Loads the configurations and the photo packs once, when the Main scene first starts, as
-    /// blocking works: Play waits until both have ended, whether they worked or not.
+    /// Loads the configurations on each start of the Main scene, so its new views get them, and the
+    /// photo packs once, as blocking works: Play waits until both have ended, whether they worked
+    /// or not.
     /// </summary>
     public class MainSceneLoader : JigsawBehaviour
     {
@@ -16,15 +17,8 @@ namespace Assets.scripts
         protected override void OnAwake()
         {
             base.OnAwake();
-            if (_started)
-            {
-                return;
-            }
-            _started = true;
             var works = BlockingWorkStateManager.Instance;
             works.RegisterWork(BlockingWorkStateManager.WorkId.LoadConfigurations);
-            works.RegisterWork(BlockingWorkStateManager.WorkId.LoadProductInfo);
-
             var configurationsTask = new LoadConfigurationsTask();
             configurationsTask.Ended += (sender, args) =>
             {
@@ -32,6 +26,12 @@ namespace Assets.scripts
                 works.NotifyWorkDone(BlockingWorkStateManager.WorkId.LoadConfigurations);
             };
             configurationsTask.ExecuteCoroutine(this);
+            if (_started)
+            {
+                return;
+            }
+            _started = true;
+            works.RegisterWork(BlockingWorkStateManager.WorkId.LoadProductInfo);
 
             var packsTask = new LoadPhotoPacksInfoTask();
             packsTask.Ended += (sender, args) =>

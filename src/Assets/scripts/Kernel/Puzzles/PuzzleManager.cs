@@ -22,6 +22,12 @@ namespace Assets.scripts.Kernel.Puzzles
         private bool _preview;
         private bool _playing;
 
+        /// <summary>
+        /// Runs the pushes of quit games to their end: it is kept across scenes, while the GamePlay
+        /// scene destroys this manager with itself.
+        /// </summary>
+        private static JigsawBehaviour _historyRunner;
+
         public DemoJigsawPuzzle Puzzle { get; set; }
 
         public ImageData Image { get; private set; }
@@ -82,7 +88,12 @@ namespace Assets.scripts.Kernel.Puzzles
                 Puzzle.Solved -= OnSolved;
                 var history = CreateHistory();
                 history.CancelledOn = DateTime.UtcNow;
-                StartCoroutine(new StatisticManager().PushCancelGameHistory(this, history));
+                if (_historyRunner == null)
+                {
+                    _historyRunner = new GameObject("HistoryRunner").AddComponent<JigsawBehaviour>();
+                    DontDestroyOnLoad(_historyRunner.gameObject);
+                }
+                _historyRunner.StartCoroutine(new StatisticManager().PushCancelGameHistory(_historyRunner, history));
             }
             Puzzle.Cancel();
         }
