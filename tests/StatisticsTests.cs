@@ -50,8 +50,7 @@ namespace Puzzle.Tests
                 Play.SolveAll();
                 Play.Until(() => LocalRepository.IsLocalStatsAvailable(null));
 
-                var own = Newtonsoft.Json.JsonConvert.DeserializeObject<PackStatistic[]>(
-                    File.ReadAllText(LocalRepositoryPath.GetStatDataFilePathByUserId(null))).Single();
+                var own = Statistics(Fresh.Add<JigsawBehaviour>("Runner"), null).Single();
                 Assert.Equal("solved.jpg", own.PhotoStatisticList.Single().LocalFileName);
                 Assert.Equal(1, own.TotalSolved);
             }
