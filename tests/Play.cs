@@ -74,9 +74,10 @@ namespace Puzzle.Tests
             return Puzzle;
         }
 
-        public static PuzzleGame NewGame(string photo, int columns, int rows, bool rotated)
+        /// <summary>A new game on the ancient model, of the player's photo or of a pack's photo by id.</summary>
+        public static PuzzleGame NewGame(string photo, int columns, int rows, bool rotated, int photoId = 0)
         {
-            var game = PuzzleGame.CreateDefault(imageFilePath: photo);
+            var game = PuzzleGame.CreateDefault(photoId, photo);
             game.Settings.JigsawModelName = "ancient";
             game.Settings.Size = new Vector2(columns, rows);
             game.Settings.IsPieceRotated = rotated;

@@ -70,10 +70,7 @@ namespace Puzzle.Tests
             using (new Fresh())
             using (new Service())
             {
-                var saved = PuzzleGame.CreateDefault(1);
-                saved.Settings.JigsawModelName = "ancient";
-                saved.Settings.Size = new Vector2(2, 2);
-                saved.Settings.IsPieceRotated = true;
+                var saved = Play.NewGame(null, 2, 2, true, photoId: 1);
                 saved.Pieces = Enumerable.Range(1, 4).Select(id => new PuzzleGame.PieceState
                 {
                     Id = id, X = -6, Y = 4 - 3 * id, IsSolved = id == 4, Turns = id == 2 ? 1 : 0
@@ -116,9 +113,7 @@ namespace Puzzle.Tests
             using (new Fresh())
             using (new Service())
             {
-                var saved = PuzzleGame.CreateDefault(1);
-                saved.Settings.JigsawModelName = "ancient";
-                saved.Settings.Size = new Vector2(2, 2);
+                var saved = Play.NewGame(null, 2, 2, false, photoId: 1);
                 saved.Save();
 
                 Play.StartMain();

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Assets.scripts.Kernel.Common;
 using Assets.scripts.Kernel.Persistence;
-using Assets.scripts.Kernel.Puzzles;
 using Assets.scripts.Kernel.Stats;
 using UnityEngine;
 using Xunit;
@@ -63,10 +62,7 @@ namespace Puzzle.Tests
             using (var service = new Service())
             {
                 Play.StartMain();
-                var game = PuzzleGame.CreateDefault(1);
-                game.Settings.JigsawModelName = "ancient";
-                game.Settings.Size = new Vector2(2, 2);
-                Play.StartGame(game);
+                Play.StartGame(Play.NewGame(null, 2, 2, false, photoId: 1));
                 Play.Until(() => Play.Puzzle.Pieces.Length == 4);
                 Play.Click("PauseButton");
                 var release = service.Hold();
