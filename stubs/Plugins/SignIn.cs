@@ -124,6 +124,9 @@ public class TWResult
 public class TwitterUserInfo
 {
     public string id;
+
+    /// <summary>The user's display name.</summary>
+    public string name;
 }
 
 /// <summary>A behaviour of which one instance lives on its own object, kept across scenes.</summary>
@@ -157,9 +160,6 @@ public class AndroidTwitterManager : SA_Singleton<AndroidTwitterManager>
 
     public TwitterUserInfo userInfo { get; private set; }
 
-    /// <summary>The signed-in user's display name.</summary>
-    public new string name { get; private set; }
-
     public void Init()
     {
         IsInited = true;
@@ -171,10 +171,9 @@ public class AndroidTwitterManager : SA_Singleton<AndroidTwitterManager>
         IsAuthed = profile != null;
         if (IsAuthed)
         {
-            userInfo = new TwitterUserInfo { id = profile.Id };
-            name = profile.FirstName + " " + profile.LastName;
+            userInfo = new TwitterUserInfo { id = profile.Id, name = profile.FirstName + " " + profile.LastName };
         }
-        Debug.Log("Twitter: " + (IsAuthed ? "signed in " + name : "sign-in failed"));
+        Debug.Log("Twitter: " + (IsAuthed ? "signed in " + userInfo.name : "sign-in failed"));
         if (OnAuthCompleteAction != null)
         {
             OnAuthCompleteAction(new TWResult(IsAuthed));

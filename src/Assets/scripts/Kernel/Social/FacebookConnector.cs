@@ -73,8 +73,8 @@ namespace Assets.scripts.Kernel.Social
         }
 
         /// <summary>
-        /// Posts the user as JSON. The response body must be the numeric user id, because
-        /// Convert.ToInt32 throws on any other text.
+        /// Posts the user as JSON. The response body must be the numeric user id; any other text
+        /// fails the login.
         /// </summary>
         private IEnumerator LogOn(User user)
         {
@@ -85,10 +85,10 @@ namespace Assets.scripts.Kernel.Social
             var www = NetworkAdapter.PostToPuzzleService(url, form);
 
             yield return www;
-            if (NetworkAdapter.IsSuccess(www))
+            int userId;
+            if (NetworkAdapter.IsSuccess(www) && int.TryParse(www.text, out userId))
             {
-                var result = www.text;
-                user.UserId = System.Convert.ToInt32(result);
+                user.UserId = userId;
                 // The user is stored, and OnLoginCompleted is raised, only after the small profile
                 // image has loaded and been encoded as JPG.
                 LoadAvatar(userInfo =>

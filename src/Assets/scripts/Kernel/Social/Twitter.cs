@@ -72,7 +72,7 @@ namespace Assets.scripts.Kernel.Social
             {
                 SocialId = SA_Singleton<AndroidTwitterManager>.instance.userInfo.id,
                 SocialType = SocialType.Twitter,
-                FirstName = SA_Singleton<AndroidTwitterManager>.instance.name
+                FirstName = SA_Singleton<AndroidTwitterManager>.instance.userInfo.name
             };
         }
 
@@ -85,8 +85,7 @@ namespace Assets.scripts.Kernel.Social
         }
 
         /// <summary>
-        /// The response text is parsed as the numeric user id. Convert.ToInt32 throws on
-        /// non-numeric text.
+        /// The response text of a successful request is parsed as the numeric user id.
         /// </summary>
         private IEnumerator LogOn(User user)
         {
@@ -96,8 +95,16 @@ namespace Assets.scripts.Kernel.Social
 
             yield return client;
 
-            user.UserId = System.Convert.ToInt32(client.text);
-            GameSettings.Instance.User = user;
+            int userId;
+            if (NetworkAdapter.IsSuccess(client) && int.TryParse(client.text, out userId))
+            {
+                user.UserId = userId;
+                GameSettings.Instance.User = user;
+            }
+            else
+            {
+                JPLog.Error("Error on log-on: " + client.error);
+            }
         }
     }
 }
