@@ -173,8 +173,8 @@ public class SetupDialog : ModalDialog
     }
 
     /// <summary>
-    /// Handlers are removed before the manager object is destroyed so a later Started or Cancelled
-    /// event does not reach this dialog.
+    /// Handlers are removed before the manager object is destroyed so a later Started, Cancelled
+    /// or slider event does not reach this dialog, and the next opening adds its own once.
     /// </summary>
     private void DestroyPuzzleManager()
     {
@@ -186,6 +186,7 @@ public class SetupDialog : ModalDialog
 
         puzzle.Started -= PuzzleOnStarted;
         puzzle.Cancelled -= PuzzleOnCancelled;
+        PieceNumberSlider.onValueChanged.RemoveListener(OnSliderValueChanged);
 
         _puzzleManager.Puzzle = null;
         DestroyImmediate(_puzzleManager.gameObject);

@@ -40,6 +40,12 @@ namespace Puzzle.Tests
                 Play.Click("Grid/0");
                 Assert.False(PlayButtonEnabled);
                 Play.Until(() => Play.Puzzle.Pieces.Length == 15);
+                var rebuilds = 0;
+                Play.Puzzle.Cancelled += (sender, args) => rebuilds++;
+                Example.Screens.Get<Slider>("PieceNumberSlider").value = 2;
+                Assert.Equal(1, rebuilds);
+                Example.Screens.Get<Slider>("PieceNumberSlider").value = 1;
+                Play.Until(() => Play.Puzzle.Pieces.Length == 15);
                 Example.Screens.Get<Toggle>("RotationToggle").isOn = true;
                 Play.Click("SetupDialog/PlayButton");
                 Play.Until(() => Player.CurrentScene == "GamePlay" && Play.Puzzle.Pieces.Length == 15);
