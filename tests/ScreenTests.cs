@@ -63,6 +63,11 @@ namespace Puzzle.Tests
                 Assert.Equal("Ann", Play.Text("LoginText"));
                 Assert.Equal(50, Screens.Get<RawImage>("NavigationBar/Avatar").texture.width);
                 Assert.True(Play.Shown("AvatarFrame"));
+
+                GameSettings.Instance.User = null;
+                Assert.Equal("Login", Play.Text("LoginText"));
+                Play.Click("SocialButton");
+                Assert.True(Play.Shown("SocialDialog"));
             }
         }
 

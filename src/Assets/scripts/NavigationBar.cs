@@ -40,8 +40,8 @@ namespace Assets.scripts
             }
             else
             {
-                // The login handler is attached only when nobody is signed in at start, and
-                // OnAuthenticationChanged removes it.
+                // The login handler is attached while nobody is signed in; OnAuthenticationChanged
+                // removes it on sign-in and attaches it again on sign-out.
                 SocialButton.onClick.AddListener(LoginOnclick);
             }
             // Paired with the removal in OnDestroy so a destroyed bar gets no further callbacks.
@@ -88,6 +88,8 @@ namespace Assets.scripts
         {
             DisplayUser(args.AuthenticatedUser);
             SocialButton.onClick.RemoveListener(LoginOnclick);
+            if (args.AuthenticatedUser == null)
+                SocialButton.onClick.AddListener(LoginOnclick);
         }
 
         private void DisplayUser(User user)
