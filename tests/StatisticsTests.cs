@@ -30,6 +30,12 @@ namespace Puzzle.Tests
                 File.Delete(LocalRepositoryPath.GetStatDataFilePathByUserId(UserId));
                 AssertStatistics(Statistics(runner));
                 Assert.True(LocalRepository.IsLocalStatsAvailable(UserId));
+
+                File.Delete(LocalRepositoryPath.GetStatDataFilePathByUserId(UserId));
+                using (StartTests.WebPageServer())
+                {
+                    Assert.Empty(Statistics(runner));
+                }
             }
         }
 
@@ -56,7 +62,7 @@ namespace Puzzle.Tests
         }
 
         [Fact]
-        public void QuitGameReachesTheServiceOnceAndLeavesTheDevice()
+        public void QuitGameReachesTheServiceOnceAndLeavesTheDeviceWhereALaterResultStays()
         {
             using (new Fresh())
             using (var service = new Service())
@@ -69,8 +75,11 @@ namespace Puzzle.Tests
                 Play.Click("QuitButton");
                 Player.Step(2);
                 Assert.Equal("Main", Player.CurrentScene);
+                var later = Game(1, 2, 10);
+                new LocalRepository().InsertData(later);
                 release();
-                Play.Until(() => !File.Exists(LocalRepositoryPath.GetRawDataFilePath()));
+                Play.Until(() => new LocalRepository().GetAllPlayHistoryDatas().Length == 1);
+                Assert.Equal(later.GameId, new LocalRepository().GetAllPlayHistoryDatas().Single().GameId);
 
                 var pack = Statistics(Fresh.Add<JigsawBehaviour>("Runner"), null).Single(s => s.PackId == 1);
                 Assert.Equal(1, pack.TotalPlayed);

@@ -74,9 +74,21 @@ namespace Assets.scripts.Kernel.Persistence
             File.WriteAllText(LocalRepositoryPath.GetStatDataFilePathByUserId(userId), JsonConvert.SerializeObject(datas));
         }
 
-        public void ClearLocalHistory()
+        /// <summary>
+        /// Removes the pushed histories; those written since the push began stay for the next one.
+        /// </summary>
+        public void ClearLocalHistory(PlayHistory[] pushedHistories)
         {
-            File.Delete(LocalRepositoryPath.GetRawDataFilePath());
+            var pushed = pushedHistories.Select(JsonConvert.SerializeObject).ToList();
+            var remaining = this.GetAllPlayHistoryDatas().Where(h => !pushed.Remove(JsonConvert.SerializeObject(h))).ToList();
+            if (remaining.Any())
+            {
+                File.WriteAllText(LocalRepositoryPath.GetRawDataFilePath(), JsonConvert.SerializeObject(remaining));
+            }
+            else
+            {
+                File.Delete(LocalRepositoryPath.GetRawDataFilePath());
+            }
         }
 
         public void RecalculateStatistics(int? userId, JigsawBehaviour behaviour, List<PlayHistory> datas)

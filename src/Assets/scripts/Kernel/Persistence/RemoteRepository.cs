@@ -42,7 +42,7 @@ namespace Assets.scripts.Kernel.Persistence
             {
                 if (task.Result)
                 {
-                    repository.ClearLocalHistory();
+                    repository.ClearLocalHistory(histories);
                 }
             };
             task.ExecuteCoroutine(behaviour);

@@ -34,7 +34,15 @@ namespace Assets.scripts.Kernel.Tasks
             if (NetworkAdapter.IsSuccess(www))
             {
                 JPLog.Debug("Result: " + www.text);
-                Result = JsonConvert.DeserializeObject<Configuration[]>(www.text);
+                try
+                {
+                    Result = JsonConvert.DeserializeObject<Configuration[]>(www.text);
+                }
+                catch (System.Exception exception)
+                {
+                    Result = GetDefaultResult();
+                    SignalError(exception);
+                }
             }
             else
             {

@@ -34,7 +34,8 @@ namespace Assets.scripts.Kernel.Tasks
             try
             {
                 string json = Uncache();
-                return string.IsNullOrEmpty(json) ? null : DeserializeCachedInfos(json).Packs;
+                CachedPhotoPacks infos = string.IsNullOrEmpty(json) ? null : DeserializeCachedInfos(json);
+                return infos != null ? infos.Packs : null;
             }
             catch (System.Exception exception)
             {
@@ -62,8 +63,20 @@ namespace Assets.scripts.Kernel.Tasks
                 {
                     bool mustReload = false;
                     // The hash endpoint returns a JSON string literal, so it is deserialized
-                    // rather than used as raw text.
-                    string hash = JsonConvert.DeserializeObject<string>(hashConnection.text);
+                    // rather than used as raw text; a malformed one ends the load on the default
+                    // result, as a failed request does.
+                    string hash;
+                    try
+                    {
+                        hash = JsonConvert.DeserializeObject<string>(hashConnection.text);
+                    }
+                    catch (System.Exception exception)
+                    {
+                        Result = GetDefaultResult();
+                        SignalError(exception);
+                        SignalEnd();
+                        yield break;
+                    }
 
                     string cachedJsonInfos = Uncache();
                     if (string.IsNullOrEmpty(cachedJsonInfos))

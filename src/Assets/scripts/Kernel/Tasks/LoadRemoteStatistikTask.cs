@@ -45,8 +45,18 @@ namespace Assets.scripts.Kernel.Tasks
             yield return client;
             if (NetworkAdapter.IsSuccess(client))
             {
-                RemoteRepository.MergedHistories mergedHistories =
-                    JsonConvert.DeserializeObject<RemoteRepository.MergedHistories>(client.text);
+                RemoteRepository.MergedHistories mergedHistories;
+                try
+                {
+                    mergedHistories = JsonConvert.DeserializeObject<RemoteRepository.MergedHistories>(client.text);
+                }
+                catch (Exception exception)
+                {
+                    Result = GetDefaultResult();
+                    SignalError(exception);
+                    SignalEnd();
+                    yield break;
+                }
 
                 List<PackStatistic> resultList = ConvertToPackStatistic(mergedHistories, _userId);
 
