@@ -48,11 +48,10 @@ public abstract class DynamicScrollView : JigsawBehaviour, IAdBannerVisibilityDe
         gridLayout.cellSize = ItemPrototype.GetComponent<RectTransform>().sizeDelta;
         // Row count is the item count divided by the column constraint, rounded up. For example, 7
         // items in 3 columns give 3 rows; with 100-unit cells and 10 spacing the height is 3·100 +
-        // 2·10 = 320. With zero items the row count is 0 and the height goes negative by one
-        // spacing.
+        // 2·10 = 320. With zero items the height is 0.
         var cellOfEveryRow = (float)gridLayout.transform.childCount / gridLayout.constraintCount;
         var countOfRow = (float)Math.Ceiling(cellOfEveryRow);
-        var height = (countOfRow * gridLayout.cellSize.y) + ((countOfRow - 1) * gridLayout.spacing.y);
+        var height = Math.Max(0f, (countOfRow * gridLayout.cellSize.y) + ((countOfRow - 1) * gridLayout.spacing.y));
         scrollContent.sizeDelta = new Vector2(scrollContent.rect.width, height);
     }
 

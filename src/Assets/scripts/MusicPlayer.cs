@@ -98,7 +98,7 @@ namespace Assets.scripts
         /// </summary>
         public void Stop()
         {
-            if (CurrentState != State.Playing)
+            if (CurrentState == State.Stopping)
                 return;
 
             // Both current and next are stopped because the next may already be fading in.

@@ -74,8 +74,8 @@ namespace Assets.scripts
                 var item = _itemsDictionary[fileName];
                 var deleteButton = item.transform.FindChild("Delete").GetComponent<Button>();
                 deleteButton.gameObject.SetActive(true);
-                // A listener is added on every Edit click and none is removed here, so repeated
-                // edit sessions stack handlers on the same delete button.
+                // The listener of an earlier edit session is replaced, so one tap deletes once.
+                deleteButton.onClick.RemoveAllListeners();
                 deleteButton.onClick.AddListener(() => Delete(item, fileName));
             }
         }

@@ -50,10 +50,11 @@ namespace Assets.scripts
 
         private GoogleAnalyticsV3 _analyticsV3;
 
-        protected override void OnAwake()
+        /// <summary>
+        /// Paired with OnDisable, so a toggle enabled again gets the events again.
+        /// </summary>
+        private void OnEnable()
         {
-            base.OnAwake();
-
             AdManager.Instance.AdBannerVisibilityChanged += OnAdBannerVisibilityChanged;
             ProductsManager.Current.Loaded += ProductsLoaded;
             ConfigurationsManager.Current.Loaded += ConfigurationsLoaded;
@@ -296,7 +297,8 @@ namespace Assets.scripts
         {
             if (e.Visible)
             {
-                RemoveAdsPanel.SetActive(true);
+                if (RemoveAdsPanel != null)
+                    RemoveAdsPanel.SetActive(true);
             }
             else
             {
