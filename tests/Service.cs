@@ -33,11 +33,7 @@ namespace Puzzle.Tests
                 var configurations = Path.Combine(data, "configurations.json");
                 File.WriteAllText(configurations, changeConfigurations(File.ReadAllText(configurations)));
             }
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Url = "http://127.0.0.1:" + port + "/";
+            Url = FreeUrl();
             _host = new PuzzleServiceHost(Url, data);
             _host.Start();
             Environment.SetEnvironmentVariable("PUZZLE_SERVICE_URL", Url);
@@ -67,6 +63,45 @@ namespace Puzzle.Tests
         public void Dispose()
         {
             _host.Dispose();
+        }
+
+        /// <summary>
+        /// A server on a free port of this machine, with the game pointed at it, that answers every
+        /// request with a web page, as a network's sign-in page does.
+        /// </summary>
+        public static HttpListener WebPageServer()
+        {
+            var url = FreeUrl();
+            var server = new HttpListener();
+            server.Prefixes.Add(url);
+            server.Start();
+            Environment.SetEnvironmentVariable("PUZZLE_SERVICE_URL", url);
+            new Thread(() =>
+            {
+                while (server.IsListening)
+                {
+                    try
+                    {
+                        var context = server.GetContext();
+                        context.Response.OutputStream.Write(Encoding.UTF8.GetBytes("<html>Sign in</html>"));
+                        context.Response.Close();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            }) { IsBackground = true }.Start();
+            return server;
+        }
+
+        /// <summary>A URL on a free port of this machine.</summary>
+        private static string FreeUrl()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return "http://127.0.0.1:" + port + "/";
         }
     }
 }

@@ -1,10 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using Assets.scripts;
 using Assets.scripts.Kernel.Common;
 using Assets.scripts.Kernel.Configurations;
@@ -52,45 +48,13 @@ namespace Puzzle.Tests
                 Player.Reset();
                 Fresh.ForgetSingletons();
                 Environment.SetEnvironmentVariable("PUZZLE_OFFLINE", null);
-                using (WebPageServer())
+                using (Service.WebPageServer())
                 {
                     Assert.True(Start());
                 }
                 Assert.Equal(new[] { 1, 2 }, ProductsManager.Current.PhotoPacks.Select(p => p.PackInfo.Id));
                 Assert.Equal(2, ConfigurationsManager.Current.GetValue("ads", "game_count_banner", ConfigurationsManager.IntegerParse));
             }
-        }
-
-        /// <summary>
-        /// A server on a free port of this machine, with the game pointed at it, that answers every
-        /// request with a web page, as a network's sign-in page does.
-        /// </summary>
-        public static HttpListener WebPageServer()
-        {
-            var port = new TcpListener(IPAddress.Loopback, 0);
-            port.Start();
-            var url = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port + "/";
-            port.Stop();
-            var server = new HttpListener();
-            server.Prefixes.Add(url);
-            server.Start();
-            Environment.SetEnvironmentVariable("PUZZLE_SERVICE_URL", url);
-            new Thread(() =>
-            {
-                while (server.IsListening)
-                {
-                    try
-                    {
-                        var context = server.GetContext();
-                        context.Response.OutputStream.Write(Encoding.UTF8.GetBytes("<html>Sign in</html>"));
-                        context.Response.Close();
-                    }
-                    catch (Exception)
-                    {
-                    }
-                }
-            }) { IsBackground = true }.Start();
-            return server;
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace Puzzle.Tests
                 Assert.True(LocalRepository.IsLocalStatsAvailable(UserId));
 
                 File.Delete(LocalRepositoryPath.GetStatDataFilePathByUserId(UserId));
-                using (StartTests.WebPageServer())
+                using (Service.WebPageServer())
                 {
                     Assert.Empty(Statistics(runner));
                 }
