@@ -89,8 +89,16 @@ namespace Assets.scripts.Kernel.Tasks
         /// </summary>
         protected virtual void LoadFailed(string error)
         {
+            LoadFailed(new FailedInternetConnectionException(error, null));
+        }
+
+        /// <summary>
+        /// As above, for an answer that came but could not be read.
+        /// </summary>
+        protected void LoadFailed(Exception error)
+        {
             Result = GetDefaultResult();
-            SignalError(new FailedInternetConnectionException(error, null));
+            SignalError(error);
         }
     }
 }

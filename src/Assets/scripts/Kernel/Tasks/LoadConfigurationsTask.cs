@@ -40,8 +40,7 @@ namespace Assets.scripts.Kernel.Tasks
                 }
                 catch (System.Exception exception)
                 {
-                    Result = GetDefaultResult();
-                    SignalError(exception);
+                    LoadFailed(exception);
                 }
             }
             else

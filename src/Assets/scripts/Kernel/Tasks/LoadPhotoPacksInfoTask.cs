@@ -72,8 +72,7 @@ namespace Assets.scripts.Kernel.Tasks
                     }
                     catch (System.Exception exception)
                     {
-                        Result = GetDefaultResult();
-                        SignalError(exception);
+                        LoadFailed(exception);
                         SignalEnd();
                         yield break;
                     }

@@ -52,8 +52,7 @@ namespace Assets.scripts.Kernel.Tasks
                 }
                 catch (Exception exception)
                 {
-                    Result = GetDefaultResult();
-                    SignalError(exception);
+                    LoadFailed(exception);
                     SignalEnd();
                     yield break;
                 }
