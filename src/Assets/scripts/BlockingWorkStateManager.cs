@@ -61,8 +61,7 @@ namespace Assets.scripts
         public bool IsAllWorksFinished()
         {
             // With no registered works this is true.
-            var isAllWorksFinished = !_currentWorks.ContainsValue(WorkState.Loading);
-            return isAllWorksFinished;
+            return !_currentWorks.ContainsValue(WorkState.Loading);
         }
 
     }

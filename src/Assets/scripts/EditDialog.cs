@@ -347,8 +347,7 @@ namespace Assets.scripts
         {
             float deltaScaledWidth = scaledWidth - this.Photo.rectTransform.rect.width;
             float deltaScaledHeight = scaledHeight - this.Photo.rectTransform.rect.height;
-            Vector2 deltaSize = new Vector2(deltaScaledWidth, deltaScaledHeight);
-            return deltaSize;
+            return new Vector2(deltaScaledWidth, deltaScaledHeight);
         }
 
         private void PerformTextureScale()
@@ -550,10 +549,9 @@ namespace Assets.scripts
             Vector3 deltaPhotoPos = new Vector3(this.Photo.rectTransform.anchoredPosition.x,
                 this.Photo.rectTransform.anchoredPosition.y);
             JPLog.Debug("EditDialog deltaPhotoPos: " + deltaPhotoPos);
-            Rect cropRect = new Rect((cropOriginalStartPoint.x - deltaPhotoPos.x),
+            return new Rect((cropOriginalStartPoint.x - deltaPhotoPos.x),
                 (cropOriginalStartPoint.y - deltaPhotoPos.y),
                 frame.rect.width, frame.rect.height);
-            return cropRect;
         }
 
         /// <summary>

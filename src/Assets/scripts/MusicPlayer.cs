@@ -164,8 +164,7 @@ namespace Assets.scripts
         public class AudioSourceSilo
         {
             /// <summary>
-            /// Upper volume for fades and normal play; CalculateVolumeIncrement repeats 0.7 on its
-            /// own, so both must change together.
+            /// Upper volume for fades and normal play.
             /// </summary>
             private const float MaxVolume = .7f;
             private const float MinVolume = 0f;
@@ -316,10 +315,9 @@ namespace Assets.scripts
             private float CalculateIncreasingVolume(TimeSpan fadingDuration)
             {
                 // Linear ramp: with a 3 s fade, 1500 ms gives 0.7 / 3000 * 1500 = 0.35.
-                double volumnIncrementAmount = CalculateVolumeIncrement(fadingDuration);
+                double volumeIncrementAmount = CalculateVolumeIncrement(fadingDuration);
                 TimeSpan passedTime = GetPassedTime();
-                float increasingVolumn = (float)(volumnIncrementAmount * passedTime.TotalMilliseconds);
-                return increasingVolumn;
+                return (float)(volumeIncrementAmount * passedTime.TotalMilliseconds);
             }
 
             /// <summary>
@@ -332,21 +330,18 @@ namespace Assets.scripts
             [SuppressMessage("Microsoft.Performance", "CA1806:DoNotIgnoreMethodResults", MessageId = "UnityEngine.AudioSource.PlayOneShot(UnityEngine.AudioClip)", Justification = "Reviewed. Suppression is OK here.")]
             private float CalculateDecreasingVolume(TimeSpan fadingDuration, TimeSpan totalDuration)
             {
-                double volumnIncrementAmount = CalculateVolumeIncrement(fadingDuration);
+                double volumeIncrementAmount = CalculateVolumeIncrement(fadingDuration);
                 // Time into the fade-out: with a 60 s clip and a 3 s fade, 58.5 s elapsed gives
                 // 1.5 s in, 1.5 s remaining, so volume 0.35.
                 TimeSpan passedTime = GetPassedTime() - (totalDuration - fadingDuration);
                 passedTime = fadingDuration - passedTime;
-                float decreasingVolumn = (float)(volumnIncrementAmount * passedTime.TotalMilliseconds);
-                return decreasingVolumn;
+                return (float)(volumeIncrementAmount * passedTime.TotalMilliseconds);
             }
 
             private static double CalculateVolumeIncrement(TimeSpan fadingDuration)
             {
-                const float maxVolume = 0.7f;
                 // A zero fade duration makes this infinite.
-                double volumnIncrementAmount = (maxVolume) / fadingDuration.TotalMilliseconds;
-                return volumnIncrementAmount;
+                return MaxVolume / fadingDuration.TotalMilliseconds;
             }
 
             private TimeSpan GetPassedTime()

@@ -58,15 +58,13 @@ namespace Assets.scripts.Kernel.Persistence
         private static bool IsLocalHistoryAvailable()
         {
             var path = LocalRepositoryPath.GetRawDataFilePath();
-            var exists = File.Exists(path);
-            return exists;
+            return File.Exists(path);
         }
 
         public static bool IsLocalStatsAvailable(int? userId)
         {
             string path = LocalRepositoryPath.GetStatDataFilePathByUserId(userId);
-            var exists = File.Exists(path);
-            return exists;
+            return File.Exists(path);
         }
 
         public static void UpdateStatistics(int? userId, List<PackStatistic> datas)

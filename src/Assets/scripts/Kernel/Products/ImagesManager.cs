@@ -170,18 +170,14 @@ namespace Assets.scripts.Kernel.Products
     {
       var cachedImage = _cachedImages.Single(img => img.Id == imageId);
 
-      var texture = cachedImage.LoadOrigin();
-
-      return texture;
+      return cachedImage.LoadOrigin();
     }
 
     public Texture2D LoadThumbnail(int imageId)
     {
       var cachedImage = _cachedImages.Single(img => img.Id == imageId);
 
-      var texture = cachedImage.LoadThumbnail();
-
-      return texture;
+      return cachedImage.LoadThumbnail();
     }
 
     private void CheckWhetherCacheInitialized()
@@ -390,8 +386,7 @@ namespace Assets.scripts.Kernel.Products
 
       private static Texture2D LoadFile(string path)
       {
-        var texture = ImageUtils.LoadTexture(path);
-        return texture;
+        return ImageUtils.LoadTexture(path);
       }
 
       /// <summary>

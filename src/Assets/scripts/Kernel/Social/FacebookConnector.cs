@@ -159,8 +159,7 @@ namespace Assets.scripts.Kernel.Social
         private static string GetUserJsonForServer(User user)
         {
             var userJson = ConverToUserJson(user);
-            var result = JsonConvert.SerializeObject(userJson);
-            return result;
+            return JsonConvert.SerializeObject(userJson);
         }
 
         private static UserJson ConverToUserJson(User user)
