@@ -264,7 +264,7 @@ namespace Assets.scripts
                 this._zoomHintEnable = false;
             }
 
-            // One step can still go below the frame; refitting restores full cover, then BouchBack
+            // One step can still go below the frame; refitting restores full cover, then BounceBack
             // pulls the edges back over the frame.
             if (this.Photo.rectTransform.rect.width < this._frameWidth ||
                 this.Photo.rectTransform.rect.height < this._frameHeight)
@@ -272,7 +272,7 @@ namespace Assets.scripts
                 this.ScaleFitToFrame(this.Photo.texture);
             }
 
-            this.BouchBack();
+            this.BounceBack();
         }
 
         private void ScaleFitToFrame(Texture texture)
@@ -475,7 +475,7 @@ namespace Assets.scripts
 
             if (Input.GetMouseButtonUp(0))
             {
-                this.BouchBack();
+                this.BounceBack();
             }
         }
 
@@ -495,7 +495,7 @@ namespace Assets.scripts
                 }
                 else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
                 {
-                    this.BouchBack();
+                    this.BounceBack();
                 }
             }
         }
@@ -570,55 +570,55 @@ namespace Assets.scripts
 
         /// <summary>
         /// Shifts the photo so none of its edges lies inside the frame. GetWorldCorners fills
-        /// bottom-left, top-left, top-right, bottom-right, so v[0] and v[2] are opposite corners.
+        /// bottom-left, top-left, top-right, bottom-right, so [0] and [2] are opposite corners.
         /// All four checks use corners read before any shift.
         /// </summary>
-        private void BouchBack()
+        private void BounceBack()
         {
-            JPLog.Debug("BouchBack");
-            Vector3[] v = new Vector3[4];
-            this.Photo.rectTransform.GetWorldCorners(v);
+            JPLog.Debug("BounceBack");
+            Vector3[] photoCorners = new Vector3[4];
+            this.Photo.rectTransform.GetWorldCorners(photoCorners);
 
-            Vector3[] v1 = new Vector3[4];
-            this.Frame.GetWorldCorners(v1);
+            Vector3[] frameCorners = new Vector3[4];
+            this.Frame.GetWorldCorners(frameCorners);
 
-            Vector3 a = v[0];
-            Vector3 c = v[2];
-            Vector3 a1 = v1[0];
-            Vector3 c1 = v1[2];
+            Vector3 photoBottomLeft = photoCorners[0];
+            Vector3 photoTopRight = photoCorners[2];
+            Vector3 frameBottomLeft = frameCorners[0];
+            Vector3 frameTopRight = frameCorners[2];
 
-            float left = a.x;
-            float top = a.y;
-            float left1 = a1.x;
-            float top1 = a1.y;
-            float right = c.x;
-            float b = c.y;
-            float right1 = c1.x;
-            float b1 = c1.y;
+            float photoLeft = photoBottomLeft.x;
+            float photoBottom = photoBottomLeft.y;
+            float frameLeft = frameBottomLeft.x;
+            float frameBottom = frameBottomLeft.y;
+            float photoRight = photoTopRight.x;
+            float photoTop = photoTopRight.y;
+            float frameRight = frameTopRight.x;
+            float frameTop = frameTopRight.y;
 
 
             // The photo's lower edge is above the frame's, so move it down; the next check does
             // the same for the upper edge.
-            if (top > top1)
+            if (photoBottom > frameBottom)
             {
-                this.Photo.transform.position = this.Photo.transform.position + new Vector3(0, (top1 - top), 0);
+                this.Photo.transform.position = this.Photo.transform.position + new Vector3(0, (frameBottom - photoBottom), 0);
             }
 
-            if (b < b1)
+            if (photoTop < frameTop)
             {
-                this.Photo.transform.position = this.Photo.transform.position + new Vector3(0, (b1 - b), 0);
+                this.Photo.transform.position = this.Photo.transform.position + new Vector3(0, (frameTop - photoTop), 0);
             }
 
             // Horizontal checks mirror the vertical ones; when the photo is narrower than the
             // frame both apply.
-            if (left > left1)
+            if (photoLeft > frameLeft)
             {
-                this.Photo.transform.position = this.Photo.transform.position + new Vector3(left1 - left, 0, 0);
+                this.Photo.transform.position = this.Photo.transform.position + new Vector3(frameLeft - photoLeft, 0, 0);
             }
 
-            if (right < right1)
+            if (photoRight < frameRight)
             {
-                this.Photo.transform.position = this.Photo.transform.position + new Vector3(right1 - right, 0, 0);
+                this.Photo.transform.position = this.Photo.transform.position + new Vector3(frameRight - photoRight, 0, 0);
             }
         }
 
