@@ -196,21 +196,21 @@ public class DetailView : DynamicScrollView, IProductsDependent
             // Splits the tasks into a first half, rounded up, and a second half, then interleaves
             // them so loading works from both ends of the grid. With 5 tasks the halves are 0-2
             // and 3-4, and the order is 0,3,1,4,2.
-            var tasks1 = _downloadThumbnailTasks.GetRange(0, (int)Math.Ceiling(taskCount / 2d));
-            var tasks2 = _downloadThumbnailTasks.GetRange(tasks1.Count, taskCount - tasks1.Count);
+            var firstHalf = _downloadThumbnailTasks.GetRange(0, (int)Math.Ceiling(taskCount / 2d));
+            var secondHalf = _downloadThumbnailTasks.GetRange(firstHalf.Count, taskCount - firstHalf.Count);
 
-            for (var i = 0; i < tasks1.Count; i++)
+            for (var i = 0; i < firstHalf.Count; i++)
             {
-                CoroutineTasksManager.Current.Register(this, tasks1[i]);
+                CoroutineTasksManager.Current.Register(this, firstHalf[i]);
 
-                if (i < tasks2.Count)
+                if (i < secondHalf.Count)
                 {
-                    CoroutineTasksManager.Current.Register(this, tasks2[i]);
+                    CoroutineTasksManager.Current.Register(this, secondHalf[i]);
                 }
             }
 
-            tasks1.Clear();
-            tasks2.Clear();
+            firstHalf.Clear();
+            secondHalf.Clear();
         }
 
         // The tasks now live in the manager; clearing the list means a later setup starts from

@@ -89,9 +89,9 @@ public class SetupDialog : ModalDialog
     /// </summary>
     void OnSliderValueChanged(float value)
     {
-        var num = (int) value;
-        _sizeX = SizeXMin * num;
-        _sizeY = SizeYMin * num;
+        var multiplier = (int) value;
+        _sizeX = SizeXMin * multiplier;
+        _sizeY = SizeYMin * multiplier;
 
         PieceNumberText.text = (_sizeX * _sizeY).ToString();
         // The listener fires from ShowPuzzle after _puzzleManager is set; the null check covers

@@ -53,7 +53,7 @@ namespace Assets.scripts.GamePlay
             GameObject piece = (GameObject)Instantiate(baseTransform.gameObject, new Vector3(matrixPosition.x * 2, matrixPosition.y * -2, 0), Quaternion.Euler(new Vector3(0, 180, 0)));
 
             // The collider is added so raycasts on RayCastingLayer can hit the piece.
-            BoxCollider col = piece.AddComponent<BoxCollider>();
+            piece.AddComponent<BoxCollider>();
 
             piece.layer = RayCastingLayer;
 
