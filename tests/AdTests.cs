@@ -93,11 +93,7 @@ namespace Puzzle.Tests
                 Play.Click("AllPacks");
                 Assert.False(BannerShown);
 
-                Play.StartGame(Play.NewGame(Play.Photo("own.jpg"), 2, 2, false));
-                Player.Wait(0.3f);
-                Play.Click("PauseButton");
-                Play.Click("QuitButton");
-                Player.Step(2);
+                Play.QuitGame("own.jpg");
                 Play.AsGuest();
                 Play.Until(() => Play.Shown("MainView"));
                 Assert.True(BannerShown);

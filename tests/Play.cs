@@ -84,6 +84,16 @@ namespace Puzzle.Tests
             return game;
         }
 
+        /// <summary>A 2x2 game of the player's photo, played a moment and quit from the pause popup.</summary>
+        public static void QuitGame(string photoName)
+        {
+            StartGame(NewGame(Photo(photoName), 2, 2, false));
+            Player.Wait(0.3f);
+            Click("PauseButton");
+            Click("QuitButton");
+            Player.Step(2);
+        }
+
         public static DemoJigsawPuzzle Puzzle
         {
             get { return Object.FindObjectOfType<DemoJigsawPuzzle>(); }

@@ -45,11 +45,7 @@ namespace Puzzle.Tests
             using (new Fresh())
             {
                 new Service().Dispose();
-                Play.StartGame(Play.NewGame(Play.Photo("quit.jpg"), 2, 2, false));
-                Player.Wait(0.3f);
-                Play.Click("PauseButton");
-                Play.Click("QuitButton");
-                Player.Step(2);
+                Play.QuitGame("quit.jpg");
                 Play.StartGame(Play.NewGame(Play.Photo("solved.jpg"), 2, 2, false));
                 Player.Wait(0.3f);
                 Play.SolveAll();
